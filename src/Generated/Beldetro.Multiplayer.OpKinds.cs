@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
-using Beldetro.ApiObjects;
 
 namespace Beldetro.Multiplayer.Generated;
 
