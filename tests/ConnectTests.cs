@@ -1,0 +1,65 @@
+using System.Net;
+using System.Net.Sockets;
+using Beldetro.Multiplayer.Generated;
+using Beldetro.Multiplayer.Http;
+
+namespace MultiplayerClient.Tests;
+
+public class ConnectTests
+{
+    [Fact]
+    public async Task OneHandshakeServesCallsMadeAtOnceAndEachDateMovesTheOffset()
+    {
+        var recorder = new Recorder();
+        var client = await Server.Client(recorder);
+        await Task.WhenAll(client.ListLobbies(), client.ListLobbies(), client.ListLobbies());
+        Assert.Equal(["/handshake", "/matches", "/matches", "/matches"], recorder.Paths);
+        Assert.InRange(client.ServerOffset, TimeSpan.FromSeconds(-1.5), TimeSpan.FromSeconds(0.5));
+
+        // The handshake's Date reads 4s ahead and is taken wholesale; the next reads 8s and moves a quarter.
+        var skewed = await Server.Client(new Recorder(TimeSpan.FromSeconds(4), TimeSpan.FromSeconds(8)));
+        await skewed.ListLobbies();
+        Assert.InRange(skewed.ServerOffset, TimeSpan.FromSeconds(3.9), TimeSpan.FromSeconds(5.1));
+    }
+
+    [Fact]
+    public async Task AnswersBecomeApiExceptionsAndAVerdictIsNotRetried()
+    {
+        var recorder = new Recorder();
+        var client = await Server.Client(recorder);
+        var wrongCode = await Assert.ThrowsAsync<MultiplayerApiException>(() => client.JoinMatch(new JoinMatchRequest("NOSUCH00", "Zed")));
+        Assert.Equal(HttpStatusCode.NotFound, wrongCode.StatusCode);
+        Assert.Equal(ErrorCode.NotFound, wrongCode.Code);
+        Assert.Single(recorder.Paths, "/matches/join");
+
+        var created = await client.CreateMatch(new CreateMatchRequest(Server.Settings("Locked") with { Visibility = MatchVisibility.Private }, "Ann", "secret-word"));
+        var stranger = await Server.Client();
+        var wrongPassword = await Assert.ThrowsAsync<MultiplayerApiException>(() => stranger.JoinMatch(new JoinMatchRequest(created.JoinCode!, "Zed", "guess")));
+        Assert.Equal(ErrorCode.Forbidden, wrongPassword.Code);
+        var noToken = await Assert.ThrowsAsync<MultiplayerApiException>(() => stranger.GetMatch(created.Match!.Id));
+        Assert.Equal(ErrorCode.Unauthorized, noToken.Code);
+    }
+
+    [Fact]
+    public async Task AnAttemptPastTheTimeoutIsRetriedWhileTheCallersCancellationStaysACancellation()
+    {
+        using var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        var accepted = 0;
+        _ = Task.Run(async () =>
+        {
+            var held = new List<TcpClient>();
+            while (true)
+            {
+                held.Add(await silent.AcceptTcpClientAsync());
+                Interlocked.Increment(ref accepted);
+            }
+        });
+        var address = new Uri($"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/");
+        var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(), new MultiplayerClientOptions(address, TimeSpan.FromMilliseconds(100)));
+
+        using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(1.5));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.ListLobbies(cancel.Token));
+        Assert.True(accepted >= 2, $"{accepted} attempts");
+    }
+}
