@@ -14,12 +14,14 @@ public class ConnectTests
         var client = await Server.Client(recorder);
         await Task.WhenAll(client.ListLobbies(), client.ListLobbies(), client.ListLobbies());
         Assert.Equal(["/handshake", "/matches", "/matches", "/matches"], recorder.Paths);
-        Assert.InRange(client.ServerOffset, TimeSpan.FromSeconds(-1.5), TimeSpan.FromSeconds(0.5));
+        Assert.InRange(client.ServerOffset, TimeSpan.FromSeconds(-2.5), TimeSpan.FromSeconds(0.5));
 
-        // The handshake's Date reads 4s ahead and is taken wholesale; the next reads 8s and moves a quarter.
-        var skewed = await Server.Client(new Recorder(TimeSpan.FromSeconds(4), TimeSpan.FromSeconds(8)));
+        // The handshake's Date reads 4s ahead and is taken wholesale; the next reads 20s and moves it a
+        // quarter of the way, to 8s. A Date is whole seconds, and the server may stamp it up to a
+        // second late, so each reading lands up to 2s short.
+        var skewed = await Server.Client(new Recorder(TimeSpan.FromSeconds(4), TimeSpan.FromSeconds(20)));
         await skewed.ListLobbies();
-        Assert.InRange(skewed.ServerOffset, TimeSpan.FromSeconds(3.9), TimeSpan.FromSeconds(5.1));
+        Assert.InRange(skewed.ServerOffset, TimeSpan.FromSeconds(5.9), TimeSpan.FromSeconds(8.1));
     }
 
     [Fact]
