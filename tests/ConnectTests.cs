@@ -25,6 +25,15 @@ public class ConnectTests
     }
 
     [Fact]
+    public async Task RoutesKeepTheBasePathAndEscapeWhatFillsThem()
+    {
+        var answering = new Answering(HttpStatusCode.OK, "{}");
+        var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(answering), new MultiplayerClientOptions(new Uri("http://127.0.0.1:9/api")));
+        await client.Snapshot("a b/c", 3);
+        Assert.Equal(["/api/handshake", "/api/matches/a%20b%2Fc/snapshots/3"], answering.Uris.Select(u => u.AbsolutePath));
+    }
+
+    [Fact]
     public async Task AnswersBecomeApiExceptionsAndAVerdictIsNotRetried()
     {
         var recorder = new Recorder();

@@ -89,21 +89,10 @@ public class EventsAndBugReportTests
     [InlineData(HttpStatusCode.BadGateway, BugReportFailure.ServerError)]
     public async Task AnAnsweredBugReportFailureIsReadFromItsStatus(HttpStatusCode status, BugReportFailure expected)
     {
-        var answering = new Answering(status);
+        var answering = new Answering(status, "<html>busy</html>");
         var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(answering), new MultiplayerClientOptions(new Uri("http://127.0.0.1:9/")));
         Assert.Equal(new BugReportResult(null, expected), await client.SubmitBugReport(Report));
-        Assert.Equal(1, answering.Calls);
-    }
-
-    private sealed class Answering(HttpStatusCode status) : HttpMessageHandler
-    {
-        public int Calls { get; private set; }
-
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            Calls++;
-            return Task.FromResult(new HttpResponseMessage(status) { Content = new StringContent("<html>busy</html>") });
-        }
+        Assert.Single(answering.Uris);
     }
 
     /// <summary>Cuts the first event stream after its first read, as a dropped connection does.</summary>

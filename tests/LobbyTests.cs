@@ -39,9 +39,8 @@ public class LobbyTests
     [Fact]
     public async Task APlayerTakesAnOfferedComputerSeatOfARunningMatch()
     {
-        var (host, guest, guesting) = await Server.Lobby("Late shift");
+        var (host, guest, guesting) = await Server.Lobby("Late shift", start: true);
         var id = guesting.Match!.Id;
-        await host.StartMatch(id);
         await guest.LeaveMatch(id);
 
         var listing = (await host.ListLobbies()).Matches.Single(m => m.Id == id);
@@ -62,9 +61,8 @@ public class LobbyTests
     [Fact]
     public async Task TakeoverVotesTravelAsTheCallersChoice()
     {
-        var (host, guest, guesting) = await Server.Lobby("Vote");
+        var (host, guest, guesting) = await Server.Lobby("Vote", start: true);
         var id = guesting.Match!.Id;
-        await host.StartMatch(id);
         await host.TakeoverVote(id, guesting.Player!.Id, TakeoverChoice.Computer);
         await guest.TakeoverVote(id, guesting.Match.HostPlayerId, TakeoverChoice.Wait);
 

@@ -5,17 +5,11 @@ namespace MultiplayerClient.Tests;
 
 public class TurnTests
 {
-    private static async Task<(MultiplayerHttpClient Host, MultiplayerHttpClient Guest, string MatchId)> Running(string name)
-    {
-        var (host, guest, guesting) = await Server.Lobby(name);
-        await host.StartMatch(guesting.Match!.Id);
-        return (host, guest, guesting.Match.Id);
-    }
-
     [Fact]
     public async Task BothPlayersOrdersAreSealedTogetherThenAgreeingReportsOpenTheNextTurn()
     {
-        var (host, guest, id) = await Running("Orders");
+        var (host, guest, guesting) = await Server.Lobby("Orders", start: true);
+        var id = guesting.Match!.Id;
         var hostOrders = new OrderDocument([new SubmitCommandOp(0, 1, 3, new SectorTarget(12), false, new ItemTarget(4), null, null), new QueueHireOp(0, 8, 12)]);
         var guestOrders = new OrderDocument([new SnubHireOfferOp(1, 5), new MarkComlinkReadOp(1, 2), new DismissNotificationOp(1)]);
 
@@ -44,7 +38,8 @@ public class TurnTests
     [Fact]
     public async Task DisagreeingReportsDesyncTheTurn()
     {
-        var (host, guest, id) = await Running("Desync");
+        var (host, guest, guesting) = await Server.Lobby("Desync", start: true);
+        var id = guesting.Match!.Id;
         var none = new OrderDocument([]);
         await host.SubmitOrders(id, 1, new SubmitOrdersRequest(none, true));
         await guest.SubmitOrders(id, 1, new SubmitOrdersRequest(none, true));
@@ -59,7 +54,8 @@ public class TurnTests
     [Fact]
     public async Task SnapshotsAreReadBackNewestOrByTurn()
     {
-        var (host, guest, id) = await Running("Snapshots");
+        var (host, guest, guesting) = await Server.Lobby("Snapshots", start: true);
+        var id = guesting.Match!.Id;
         var seats = new List<AiSeatSummary>();
         await host.UploadSnapshot(id, new UploadSnapshotRequest(1, 3, null, null, "h1", Convert.ToBase64String([1, 2, 3]), seats));
         var second = await host.UploadSnapshot(id, new UploadSnapshotRequest(2, 3, null, null, "h2", Convert.ToBase64String([4, 5]), seats));

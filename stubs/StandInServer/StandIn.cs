@@ -312,7 +312,6 @@ internal sealed class Seat
 
 internal sealed class TurnState(int number, string openedAt, string deadlineAt)
 {
-    public int Number => number;
     public TurnStatus Status { get; set; } = TurnStatus.Open;
     public string? SealedAt { get; set; }
     public string? OrderSetHash { get; set; }

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Net;
 using System.Text.Json;
 using Beldetro.Multiplayer.Generated;
 using Beldetro.Multiplayer.Http;
@@ -22,13 +23,20 @@ internal static class Server
     public static MatchSettings Settings(string name, int maxPlayers = 4) =>
         new(name, maxPlayers, 60, MatchVisibility.Public, new Dictionary<string, JsonElement>());
 
-    /// <summary>A host's match with a second player joined by code: (host, guest, match id).</summary>
-    public static async Task<(MultiplayerHttpClient Host, MultiplayerHttpClient Guest, MembershipView Guesting)> Lobby(string name)
+    /// <summary>A host's match with a second player joined by code, started when asked: (host, guest,
+    /// the guest's membership).</summary>
+    public static async Task<(MultiplayerHttpClient Host, MultiplayerHttpClient Guest, MembershipView Guesting)> Lobby(string name, bool start = false)
     {
         var host = await Client();
         var created = await host.CreateMatch(new CreateMatchRequest(Settings(name), "Host"));
         var guest = await Client();
-        return (host, guest, await guest.JoinMatch(new JoinMatchRequest(created.JoinCode!, "Guest")));
+        var guesting = await guest.JoinMatch(new JoinMatchRequest(created.JoinCode!, "Guest"));
+        if (start)
+        {
+            await host.StartMatch(created.Match!.Id);
+        }
+
+        return (host, guest, guesting);
     }
 }
 
@@ -47,5 +55,17 @@ internal sealed class Recorder(params TimeSpan[] dateShifts) : DelegatingHandler
         var shift = dateShifts.Length == 0 ? TimeSpan.Zero : dateShifts[Math.Min(Interlocked.Increment(ref _answered), dateShifts.Length) - 1];
         response.Headers.Date += shift;
         return response;
+    }
+}
+
+/// <summary>Answers every request itself with one status and body, noting each address asked for.</summary>
+internal sealed class Answering(HttpStatusCode status, string body) : HttpMessageHandler
+{
+    public ConcurrentQueue<Uri> Uris { get; } = new();
+
+    protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+    {
+        Uris.Enqueue(request.RequestUri!);
+        return Task.FromResult(new HttpResponseMessage(status) { Content = new StringContent(body) });
     }
 }
