@@ -209,11 +209,11 @@ public static class StandIn
         Map(app, RouteTemplates.StreamEvents, async (string matchId, int? after, HttpContext context) =>
         {
             var seen = after ?? 0;
-            state.AsPlayer(matchId, context, (_, _) => { });
+            var match = state.AsPlayer(matchId, context, (match, _) => match);
             context.Response.ContentType = "text/event-stream";
             while (!context.RequestAborted.IsCancellationRequested)
             {
-                var (fresh, changed) = state.Locked(() => (state.Matches[matchId].Events.Skip(seen).ToList(), state.Matches[matchId].Changed.Task));
+                var (fresh, changed) = state.Locked(() => (match.Events.Skip(seen).ToList(), match.Changed.Task));
                 foreach (var item in fresh)
                 {
                     await context.Response.WriteAsync($"id: {item.Seq}\ndata: {JsonSerializer.Serialize(item, JsonSerializerOptions.Web)}\n\n");
