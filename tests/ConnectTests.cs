@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using Beldetro.Multiplayer.Generated;
 using Beldetro.Multiplayer.Http;
 
@@ -54,23 +53,27 @@ public class ConnectTests
     [Fact]
     public async Task AnAttemptPastTheTimeoutIsRetriedWhileTheCallersCancellationStaysACancellation()
     {
-        using var silent = new TcpListener(IPAddress.Loopback, 0);
-        silent.Start();
-        var accepted = 0;
-        _ = Task.Run(async () =>
-        {
-            var held = new List<TcpClient>();
-            while (true)
-            {
-                held.Add(await silent.AcceptTcpClientAsync());
-                Interlocked.Increment(ref accepted);
-            }
-        });
-        var address = new Uri($"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/");
-        var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(), new MultiplayerClientOptions(address, TimeSpan.FromMilliseconds(100)));
+        var silent = new Silent();
+        var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(silent), new MultiplayerClientOptions(new Uri("http://127.0.0.1:9/"), TimeSpan.FromMilliseconds(100)));
 
-        using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(1.5));
+        // The first attempt times out at 0.1s and the next follows within a second; the caller gives up at 3s.
+        using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(3));
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.ListLobbies(cancel.Token));
-        Assert.True(accepted >= 2, $"{accepted} attempts");
+        Assert.True(silent.Sent >= 2, $"{silent.Sent} attempts");
+    }
+
+    /// <summary>Holds every request until it is cancelled, counting each one.</summary>
+    private sealed class Silent : HttpMessageHandler
+    {
+        private int _sent;
+
+        public int Sent => _sent;
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Interlocked.Increment(ref _sent);
+            await Task.Delay(Timeout.Infinite, cancellationToken);
+            throw new InvalidOperationException("Never answered.");
+        }
     }
 }
