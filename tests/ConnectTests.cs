@@ -27,7 +27,8 @@ public class ConnectTests
     public async Task RoutesKeepTheBasePathAndEscapeWhatFillsThem()
     {
         var answering = new Answering(HttpStatusCode.OK, "{}");
-        var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(answering), new MultiplayerClientOptions(new Uri("http://127.0.0.1:9/api")));
+        var moved = new MultiplayerClientOptions(new Uri("http://127.0.0.1:9/old")) with { BaseAddress = new Uri("http://127.0.0.1:9/api") };
+        var client = new MultiplayerHttpClient(MultiplayerClientOptions.CreateHttpClient(answering), moved);
         await client.Snapshot("a b/c", 3);
         Assert.Equal(["/api/handshake", "/api/matches/a%20b%2Fc/snapshots/3"], answering.Uris.Select(u => u.AbsolutePath));
     }

@@ -28,10 +28,10 @@ public sealed record MultiplayerClientOptions(
     internal TimeSpan EffectiveTimeout => RequestTimeout ?? DefaultRequestTimeout;
 
     /// <summary>
-    /// Computed once at construction; a with-expression copies it unchanged, even when it changes
-    /// BaseAddress.
+    /// BaseAddress with its path ending in a slash, worked out when read, so a with-expression that
+    /// changes BaseAddress moves every route: http://host/api gives http://host/api/.
     /// </summary>
-    internal Uri RootAddress { get; } = WithTrailingSlash(BaseAddress);
+    internal Uri RootAddress => WithTrailingSlash(BaseAddress);
 
     internal static Uri WithTrailingSlash(Uri address) =>
         address.AbsolutePath.EndsWith('/')
