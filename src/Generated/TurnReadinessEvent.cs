@@ -2,27 +2,25 @@ using System.Text.Json.Serialization;
 
 namespace Beldetro.Multiplayer.Generated;
 
-/// <summary>
-/// Every payload property has an explicit JsonPropertyName, so renaming a C# property leaves the
-/// JSON names unchanged.
-/// </summary>
-public sealed record MatchLatePlayerJoinedEventPayload(
-    [property: JsonPropertyName("playerId")] string PlayerId,
-    [property: JsonPropertyName("slot")] int Slot);
+/// <summary>A player participant has declared whether current-turn commands remain pending.</summary>
+public sealed record TurnReadinessEvent : MatchEvent
+{
+    /// <summary>
+    /// The event type string is fixed here and is not a constructor argument, so a
+    /// TurnReadinessEvent always carries "turn.readiness"; only Seq, MatchId, CreatedAt and Payload
+    /// vary.
+    /// </summary>
+    public TurnReadinessEvent(int Seq, string MatchId, string CreatedAt, TurnReadinessEventPayload Payload)
+        : base(Seq, MatchId, CreatedAt, "turn.readiness") { this.Payload = Payload; }
 
-public sealed record TurnOpenedEventPayload(
-    [property: JsonPropertyName("turn")] int Turn,
-    [property: JsonPropertyName("deadlineAt")] string DeadlineAt);
+    [JsonPropertyName("payload")]
+    public TurnReadinessEventPayload Payload { get; init; }
 
-public sealed record TurnDeadlineExtendedEventPayload(
-    [property: JsonPropertyName("turn")] int Turn,
-    [property: JsonPropertyName("deadlineAt")] string DeadlineAt);
-
-/// <summary>
-/// Ready is a plain bool, so a readiness event always states ready or not ready for one player and
-/// turn.
-/// </summary>
-public sealed record TurnReadinessEventPayload(
-    [property: JsonPropertyName("turn")] int Turn,
-    [property: JsonPropertyName("playerId")] string PlayerId,
-    [property: JsonPropertyName("ready")] bool Ready);
+    public void Deconstruct(out int Seq, out string MatchId, out string CreatedAt, out TurnReadinessEventPayload Payload)
+    {
+        Seq = this.Seq;
+        MatchId = this.MatchId;
+        CreatedAt = this.CreatedAt;
+        Payload = this.Payload;
+    }
+}
