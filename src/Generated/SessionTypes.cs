@@ -45,9 +45,9 @@ namespace Beldetro.Multiplayer.Generated
         {
             System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Version = ");
-            builder.Append((object)Version);
+            builder.Append(Version);
             builder.Append(", Platform = ");
-            builder.Append((object)Platform);
+            builder.Append(Platform);
             return true;
         }
 
@@ -113,19 +113,19 @@ namespace Beldetro.Multiplayer.Generated
         {
             System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Scenario = ");
-            builder.Append((object)Scenario);
+            builder.Append(Scenario);
             builder.Append(", MatchType = ");
             builder.Append(MatchType.ToString());
             builder.Append(", Turn = ");
             builder.Append(Turn.ToString());
             builder.Append(", Phase = ");
-            builder.Append((object)Phase);
+            builder.Append(Phase);
             builder.Append(", HumanPlayers = ");
             builder.Append(HumanPlayers.ToString());
             builder.Append(", ComputerPlayers = ");
             builder.Append(ComputerPlayers.ToString());
             builder.Append(", AiPolicy = ");
-            builder.Append((object)AiPolicy);
+            builder.Append(AiPolicy);
             return true;
         }
 
@@ -206,11 +206,11 @@ namespace Beldetro.Multiplayer.Generated
             builder.Append(", UncompressedBytes = ");
             builder.Append(UncompressedBytes.ToString());
             builder.Append(", Sha256 = ");
-            builder.Append((object)Sha256);
+            builder.Append(Sha256);
             builder.Append(", Anonymized = ");
             builder.Append(Anonymized.ToString());
             builder.Append(", Body = ");
-            builder.Append((object)Body);
+            builder.Append(Body);
             return true;
         }
 
@@ -269,13 +269,13 @@ namespace Beldetro.Multiplayer.Generated
         {
             System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Message = ");
-            builder.Append((object)Message);
+            builder.Append(Message);
             builder.Append(", Client = ");
-            builder.Append((object)Client);
+            builder.Append(Client);
             builder.Append(", Context = ");
-            builder.Append((object)Context);
+            builder.Append(Context);
             builder.Append(", State = ");
-            builder.Append((object)State);
+            builder.Append(State);
             return true;
         }
 
@@ -323,9 +323,9 @@ namespace Beldetro.Multiplayer.Generated
         {
             System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Id = ");
-            builder.Append((object)Id);
+            builder.Append(Id);
             builder.Append(", ReceivedAt = ");
-            builder.Append((object)ReceivedAt);
+            builder.Append(ReceivedAt);
             builder.Append(", StateStored = ");
             builder.Append(StateStored.ToString());
             return true;
@@ -373,9 +373,9 @@ namespace Beldetro.Multiplayer.Generated
         {
             System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Reason = ");
-            builder.Append((object)Reason);
+            builder.Append(Reason);
             builder.Append(", AdditionalProperties = ");
-            builder.Append((object)AdditionalProperties);
+            builder.Append(AdditionalProperties);
             return true;
         }
 
