@@ -49,7 +49,7 @@ public static class StandIn
         Map(app, RouteTemplates.JoinMatch, (JoinMatchRequest request) => state.Locked(() =>
         {
             var match = state.ByCode(request.JoinCode, request.Password);
-            var free = Enumerable.Range(0, match.Settings.MaxPlayers).Except(match.Seated.Select(s => s.Slot)).ToList();
+            var free = match.FreeSlots;
             if (match.Status != MatchStatus.Lobby || free.Count == 0)
             {
                 throw new Refusal(409, ErrorCode.Conflict, "The lobby is closed or full");
@@ -347,6 +347,9 @@ internal sealed class Match(MatchSettings settings, string? password)
     /// <summary>Players who hold a seat: not those who left the lobby or were kicked.</summary>
     public IEnumerable<Seat> Seated => Seats.Where(s => s.Status is not (PlayerStatus.Left or PlayerStatus.Kicked));
 
+    /// <summary>Slots no seated player holds: of four, with Ann in 0, [1, 2, 3].</summary>
+    public List<int> FreeSlots => Enumerable.Range(0, Settings.MaxPlayers).Except(Seated.Select(s => s.Slot)).ToList();
+
     public Seat Seat(string displayName, int slot, bool quiet = false)
     {
         var seat = new Seat { Id = "p-" + Guid.NewGuid().ToString("N")[..10], Token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)), Slot = slot, DisplayName = displayName };
@@ -399,7 +402,7 @@ internal sealed class Match(MatchSettings settings, string? password)
     {
         var computer = Seated.Where(s => s.Status == PlayerStatus.Computer).OrderBy(s => s.Slot).ToList();
         var slots = Status == MatchStatus.Lobby
-            ? Enumerable.Range(0, Settings.MaxPlayers).Except(Seated.Select(s => s.Slot)).ToList()
+            ? FreeSlots
             : computer.Select(s => s.Slot).ToList();
         var host = Seats.FirstOrDefault(s => s.Id == HostPlayerId);
         return new LobbyListing(Id, JoinCode, Settings.Name, host?.DisplayName ?? "", Seated.Count(), Settings.MaxPlayers, Password is not null, Status, 1, Settings,
